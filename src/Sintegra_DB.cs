@@ -214,9 +214,9 @@ namespace dllSintegra
                         "   AND  nfs_status_IN IN(2,4)  AND  replace(replace(replace(nfs_CNPJ_VC,'-',''),'/',''),'.','') = '" + pCNPJ + "'";
             }
 
-            // The entries/exits union is built first. Then only Sql1, the exit query, is run.
+            // Entries come first, then exits; the first column tells them apart.
             Sql = " SELECT * from (" + Sql2 + " UNION ALL " + Sql1 + ") AS T";
-            CN.ExecutarQuery(Sql1, ref DT);
+            CN.ExecutarQuery(Sql, ref DT);
         }
 
         public void RetornaRegistro_54(ref DataTable DT, string pCNPJ, string pDataInicial, string pDataFinal,
@@ -289,7 +289,6 @@ namespace dllSintegra
             // Option "1" here keeps every state and only filters by period, status and CNPJ.
             if (pNaturezaOperacao == "1")
                 Sql1 += " INNER JOIN enderecocliente ON end_codigo_IN = nfs_endereco_IN  " +
-                        " INNER JOIN empresa ON  replace(replace(replace(emp_cnpj_VC,'-',''),'/',''),'.','') = replace(replace(replace(nfs_cnpj_VC,'-',''),'/',''),'.','') " +
                         " WHERE MID(nfs_enviosefaz_DT,1,10) BETWEEN '" + pDataInicial + "' AND '" + pDataFinal +
                         "' AND nfs_status_IN IN(2, 4) AND  replace(replace(replace(nfs_cnpj_VC,'-',''),'/',''),'.','') = '" + pCNPJ + "'";
             if (pNaturezaOperacao == "2")
@@ -368,12 +367,12 @@ namespace dllSintegra
             pCNPJ = Seguro(pCNPJ);
             pData74 = Seguro(pData74);
 
-            // Start of a one-year window ending at pData74, built from its parts without zero
-            // padding. For example, 2023-03-05 gives "2022-3-5". Because the string is assembled
-            // rather than computed with DateTime, 2024-02-29 yields "2023-2-29" without throwing.
+            // Start of a one-year window ending at pData74, built from its parts with month and day
+            // padded to two digits. For example, 2023-03-05 gives "2022-03-05". Because the string is
+            // assembled rather than computed with DateTime, 2024-02-29 yields "2023-02-29" without throwing.
             // DateTime.Parse throws when pData74 cannot be parsed under the current culture.
-            string Data74Sql = (DateTime.Parse(pData74).Year - 1) + "-" + DateTime.Parse(pData74).Month.ToString() + "-" +
-                               DateTime.Parse(pData74).Day;
+            string Data74Sql = (DateTime.Parse(pData74).Year - 1) + "-" + DateTime.Parse(pData74).Month.ToString("00") + "-" +
+                               DateTime.Parse(pData74).Day.ToString("00");
             string Sql = "";
 
             string Sql1 = "";
@@ -439,9 +438,9 @@ namespace dllSintegra
             pData74 = Seguro(pData74);
 
             // Same one-year window start as in RetornaRegistro_74, for example 2023-03-05 gives
-            // "2022-3-5".
-            string Data74Sql = (DateTime.Parse(pData74).Year - 1) + "-" + DateTime.Parse(pData74).Month.ToString() + "-" +
-                               DateTime.Parse(pData74).Day;
+            // "2022-03-05".
+            string Data74Sql = (DateTime.Parse(pData74).Year - 1) + "-" + DateTime.Parse(pData74).Month.ToString("00") + "-" +
+                               DateTime.Parse(pData74).Day.ToString("00");
 
             string Sql = "";
 
@@ -488,12 +487,10 @@ namespace dllSintegra
             // numbers, so each record selects the same set of invoices.
             if (pNaturezaOperacoes == "1")
                 Sql2 += " INNER JOIN enderecocliente ON end_codigo_IN = nfs_endereco_IN  " +
-                        " INNER JOIN empresa ON replace(replace(replace(emp_cnpj_VC,'-',''),'/',''),'.','') = replace(replace(replace(nfs_cnpj_VC,'-',''),'/',''),'.','') " +
                         " WHERE MID(nfs_enviosefaz_DT,1,10) BETWEEN '" + pDataInicial + "' AND '" + pDataFinal + "' AND NOT " +
                         "emp_UF_IN = end_uf_IN AND NOT ins_cstICMS_CH = 0 AND nfs_status_IN IN(2,4) and  replace(replace(replace(emp_cnpj_VC,'-',''),'/',''),'.','') = '" + pCNPJ + "'";
             if (pNaturezaOperacoes == "2")
                 Sql2 += " INNER JOIN enderecocliente ON end_codigo_IN = nfs_endereco_IN  " +
-                        " INNER JOIN empresa ON replace(replace(replace(emp_cnpj_VC,'-',''),'/',''),'.','') = replace(replace(replace(nfs_cnpj_VC,'-',''),'/',''),'.','') " +
                         " WHERE MID(nfs_enviosefaz_DT,1,10) BETWEEN '" + pDataInicial + "' AND '" + pDataFinal + "' AND NOT " +
                         "emp_UF_IN = end_uf_IN AND nfs_status_IN IN(2,4) and  replace(replace(replace(emp_cnpj_VC,'-',''),'/',''),'.','') = '" + pCNPJ + "'";
             if (pNaturezaOperacoes == "3")
