@@ -7,6 +7,7 @@ if ! command -v mono > /dev/null || ! command -v mariadbd > /dev/null; then
   apt-get update
   DEBIAN_FRONTEND=noninteractive apt-get install -y mono-devel mariadb-server
 fi
-export SINTEGRA_CONEXAO=$(bash db/start.sh)
+SINTEGRA_CONEXAO=$(bash db/start.sh)
+export SINTEGRA_CONEXAO
 trap 'kill $(cat "${SINTEGRA_DIR:-/tmp/sintegra-db}/mariadbd.pid")' EXIT
 dotnet test tests
