@@ -129,16 +129,15 @@ namespace dllSintegra
             // the sales query with no filter at all.
             if (pNaturezaOperacoes == "1")
             {
-                // Joining the items yields one row per item, so an invoice is repeated once for
-                // each item that matches. Only interstate sales (company UF different from
-                // customer UF) with a CST other than 0 are kept.
+                // The items are joined to keep interstate sales (company UF different from
+                // customer UF) with an item whose CST is other than 0; grouping by invoice leaves
+                // one row per invoice.
                 Sql2 += " INNER JOIN itemnotafiscalsaida ON ins_notafiscalsaida_IN = nfs_codigo_IN where MID(nfs_enviosefaz_DT, 1,10) BETWEEN '" + pDataInicial + "' AND '" + pDataFinal + "'  " +
-                    "AND NOT emp_UF_IN = end_uf_IN AND NOT ins_cstICMS_CH = 0 and replace(replace(replace(nfs_cnpj_VC,'-',''),'/',''),'.','') = '" + pCNPJ + "'";
+                    "AND NOT emp_UF_IN = end_uf_IN AND NOT ins_cstICMS_CH = 0 and replace(replace(replace(nfs_cnpj_VC,'-',''),'/',''),'.','') = '" + pCNPJ + "' GROUP BY nfs_codigo_IN";
             }
             if (pNaturezaOperacoes == "2")
             {
-                // Interstate sales with status 2 or 4 only. Unlike option "1", this is one row per
-                // invoice.
+                // Interstate sales with status 2 or 4 only, one row per invoice.
                 Sql2 += " WHERE MID(nfs_enviosefaz_DT, 1,10) BETWEEN '" + pDataInicial + "' AND '" + pDataFinal + "' AND NOT " +
                     "emp_UF_IN = end_uf_IN AND nfs_status_IN IN(2,4)  and replace(replace(replace(nfs_cnpj_VC,'-',''),'/',''),'.','') = '" + pCNPJ + "'";
             }
@@ -199,14 +198,14 @@ namespace dllSintegra
             if (pNaturezaOperacoes == "1")
             {
                 Sql1 += " INNER JOIN itemnotafiscalsaida ON ins_notafiscalsaida_IN = nfs_codigo_IN " +
-                        "WHERE nfs_enviosefaz_DT BETWEEN '" + pDataInicial + "' AND '" + pDataFinal + "' AND NOT " +
+                        "WHERE MID(nfs_enviosefaz_DT, 1,10) BETWEEN '" + pDataInicial + "' AND '" + pDataFinal + "' AND NOT " +
                         "emp_UF_IN = end_uf_IN AND NOT ins_cstICMS_CH = 0 AND nfs_status_IN IN(2,4)  AND " +
-                        "nfs_CNPJ_VC = '" + pCNPJ + "'";
+                        "replace(replace(replace(nfs_CNPJ_VC,'-',''),'/',''),'.','') = '" + pCNPJ + "' GROUP BY nfs_codigo_IN";
             }
             if (pNaturezaOperacoes == "2")
             {
-                Sql1 += " WHERE nfs_enviosefaz_DT BETWEEN '" + pDataInicial + "' AND '" + pDataFinal + "' AND NOT " +
-                        "emp_UF_IN = end_uf_IN AND nfs_status_IN IN(2,4)  AND nfs_CNPJ_VC = '" + pCNPJ + "'";
+                Sql1 += " WHERE MID(nfs_enviosefaz_DT, 1,10) BETWEEN '" + pDataInicial + "' AND '" + pDataFinal + "' AND NOT " +
+                        "emp_UF_IN = end_uf_IN AND nfs_status_IN IN(2,4)  AND replace(replace(replace(nfs_CNPJ_VC,'-',''),'/',''),'.','') = '" + pCNPJ + "'";
             }
             if (pNaturezaOperacoes == "3")
             {
@@ -422,7 +421,7 @@ namespace dllSintegra
                    "REPLACE(REPLACE(REPLACE(nfe_cnpjdestino_VC, '-', ''), '/', ''), '.', '') " +
                    " INNER JOIN uf ON uf_codigo_IN = emp_UF_IN  " +
                    " WHERE MID(nfe_dataemissao_DT, 1,10) BETWEEN '" + Data74Sql + "' AND '" + pData74 + "' AND " +
-                   "nfe_status_IN IN(2,4) " +
+                   "nfe_status_IN IN(2,4) and replace(replace(replace(emp_cnpj_VC,'-',''),'/',''),'.','') = '" + pCNPJ + "' " +
                    " GROUP BY ine_codigoproduto_VC";
 
             // Only the purchase aggregate is executed.
