@@ -77,7 +77,7 @@ namespace dllSintegra
                          "IF(ISNULL(emp_contato_VC), 0, emp_contato_VC) AS NomeContato, emp_telefone_VC AS Telefone " +
                          " FROM empresa WHERE emp_codigo_IN = " + pEmpresa;
 
-            this.CN.ExecutarQuery(Sql, ref DR);
+            CN.ExecutarQuery(Sql, ref DR);
         }
 
         public void RetornarRegistro_50(string pCNPJ, ref DataTable DT, string pDataInicial, string pDataFinal,
@@ -310,8 +310,6 @@ namespace dllSintegra
             pDataFinal = Seguro(pDataFinal);
 
             string Sql = "";
-            string Sql1 = "";
-            string Sql2 = "";
 
             // Registro 70 CTE Entradas
             Sql =
@@ -337,8 +335,6 @@ namespace dllSintegra
             pDataFinal = Seguro(pDataFinal);
 
             string Sql = "";
-            string Sql1 = "";
-            string Sql2 = "";
 
             // Registro 71 CTE Entradas
             Sql =
